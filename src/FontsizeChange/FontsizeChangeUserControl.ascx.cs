@@ -59,7 +59,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         {
             string modulus = "<RSAKeyValue><Modulus>tikRFsJkfCcUbEtb0USM2xbUmaMa+ft1nx3PI7qr2IrAKWQxOaBOl5o4pGL6Fxiz2nyBewV/0pYeIavSTLYwyzCjfTucQnAnEiJz1MA88Y3owGlj1vK98ndDSsSbizxGK+W6Vb5o7qGP8ncZGqbScoZYLS4DbwshkqRZ+yQH9Hc=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 // licenselink is built only here, so the check run from OnInit writes its messages
@@ -89,6 +89,22 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         }
 
         /// <summary>
+        /// Impersonates where the framework can; Mono has no impersonation and throws
+        /// NotImplementedException, and a using block takes the null returned then.
+        /// </summary>
+        private static IDisposable Impersonate()
+        {
+            try
+            {
+                return System.Web.Hosting.HostingEnvironment.Impersonate();
+            }
+            catch (NotImplementedException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Runs the licence check on every request, postbacks included, so the buttons' images and
         /// onclick handlers are set before child controls are built.
         /// </summary>
@@ -96,7 +112,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         {
             base.OnInit(e);
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 string modulus = "<RSAKeyValue><Modulus>tikRFsJkfCcUbEtb0USM2xbUmaMa+ft1nx3PI7qr2IrAKWQxOaBOl5o4pGL6Fxiz2nyBewV/0pYeIavSTLYwyzCjfTucQnAnEiJz1MA88Y3owGlj1vK98ndDSsSbizxGK+W6Vb5o7qGP8ncZGqbScoZYLS4DbwshkqRZ+yQH9Hc=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
@@ -116,7 +132,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         {
             bool boolValue = false;
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 DateTime endDate = Convert.ToDateTime(frm.Properties["Jaldevex_3d7c9128-7917-4086-8c2d-dedf03eebc80_Date"]);
@@ -198,7 +214,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         {
             bool boolValue = false;
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 try
@@ -330,7 +346,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
             try
             {
                 #region "Impersonate"
-                using (System.Web.Hosting.HostingEnvironment.Impersonate())
+                using (Impersonate())
                 #endregion
                 {
                     #region "Check Site Collecion License"
@@ -430,7 +446,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         protected void userCount()
         {
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 int num = 0;
@@ -694,7 +710,7 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         protected void CheckLicense()
         {
             #region "Impersonate"
-            using (System.Web.Hosting.HostingEnvironment.Impersonate())
+            using (Impersonate())
             #endregion
             {
                 bool flag = false;
