@@ -24,10 +24,9 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
         /// </summary>
         public override Microsoft.SharePoint.WebPartPages.ToolPart[] GetToolParts()
         {
-            ToolPart currentPart = new ToolPart();
             return new Microsoft.SharePoint.WebPartPages.ToolPart[]
             {
-                currentPart, new WebPartToolPart()
+                new ToolPart(), new WebPartToolPart()
             };
             
         }
@@ -56,18 +55,18 @@ namespace Jaldevex.FontsizeChange
             var topLevelSite = webApp.Sites[0];
 
             //Id of current site collection
-            SPSite SPSite = new SPSite(SPContext.Current.Site.Url);
-            string mSiteId = SPSite.ID.ToString();
+            SPSite site = new SPSite(SPContext.Current.Site.Url);
+            string siteId = site.ID.ToString();
 
             //Id of the current farm server
-            SPServer mServer = SPServer.Local;
-            string mServerId = mServer.Id.ToString();
+            SPServer server = SPServer.Local;
+            string serverId = server.Id.ToString();
 
             // The fid query value is passed to the license page as a fixed identifier.
-            Controls.Add(new LiteralControl(string.Format("<a href='" + topLevelSite.Url + "/_admin/Jaldevex.FontsizeChangePL/ProductLicense.aspx?fid=aea92c5f-c0a7-40b6-b4b0-dcac961d9a65' target='_blank'>Click here to navigate to the license management page.</a><br /><br />")));
+            Controls.Add(new LiteralControl("<a href='" + topLevelSite.Url + "/_admin/Jaldevex.FontsizeChangePL/ProductLicense.aspx?fid=aea92c5f-c0a7-40b6-b4b0-dcac961d9a65' target='_blank'>Click here to navigate to the license management page.</a><br /><br />"));
             // Both site objects opened in this method are closed after the link is built.
             topLevelSite.Close();
-            SPSite.Close();
+            site.Close();
         }
     }
 }
