@@ -71,12 +71,12 @@ namespace Jaldevex.FontsizeChange.FontsizeChange
                         SPAdministrationWebApplication admWebApp = SPAdministrationWebApplication.Local;
                         // The central administration site's URL is the base of the link to the
                         // product licence page.
-                        using (SPSite admWebAppUserExp = admWebApp.Sites[0])
+                        using (SPSite topLevelSite = admWebApp.Sites[0])
                         {
                             SPServer srv = SPServer.Local;
-                            string _ServerId = srv.Id.ToString();
-                            string _SitecollectionId = site.ID.ToString();
-                            licenselink = admWebAppUserExp.Url + "/_admin/Jaldevex.FontsizeChangePL/ProductLicense.aspx?fid=aea92c5f-c0a7-40b6-b4b0-dcac961d9a65";
+                            string serverId = srv.Id.ToString();
+                            string siteId = site.ID.ToString();
+                            licenselink = topLevelSite.Url + "/_admin/Jaldevex.FontsizeChangePL/ProductLicense.aspx?fid=aea92c5f-c0a7-40b6-b4b0-dcac961d9a65";
                         }
                     }
                     // The public key must be loaded before CheckLicense, because every licence
